@@ -1143,9 +1143,10 @@ namespace Telerik.WebControls
 		private void SetLocalTabParameter(string dialog)
 		{
 			InternalDialogParameters parameters = htmlEditControl.InternalParameters[dialog];
-			// Only the document and image dialogs get this flag. It follows AllowLocalTabs, so for
-			// HTML placeholders the definition decides.
+			// Only the document and image dialogs get these flags. AllowLocalTab follows
+			// AllowLocalTabs, so for HTML placeholders the definition decides.
 			parameters["AllowLocalTab"] = AllowLocalTabs;
+			parameters["UseDescriptionAsDefaultTooltip"] = UseDescriptionAsDefaultTooltip;
 		}
 
 		private void AddMcmsUpdateModeParameter(string dialogName)

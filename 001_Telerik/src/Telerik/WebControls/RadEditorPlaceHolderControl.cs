@@ -1725,6 +1725,7 @@ namespace Telerik.WebControls
 		{
 			RadEditorUtils.InternalDialogParameters p= htmlEditControl.InternalParameters[dialog];
 			p["AllowLocalTab"] = AllowLocalTabs;
+			p["UseDescriptionAsDefaultTooltip"] = UseDescriptionAsDefaultTooltip;
 			
 		}
 		
