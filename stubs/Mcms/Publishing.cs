@@ -27,7 +27,7 @@ namespace Microsoft.ContentManagement.Publishing
 
 		private CmsHttpContext(HttpContext context)
 		{
-			_folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["McmsRepository"]);
+			_folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Setting("McmsRepository"));
 			string query = HttpUtility.UrlDecode(context.Request.Url.Query);
 			IsUpdateMode = query.Contains(RootChannel.QueryStringModeUpdate);
 			PostingName = context.Request.QueryString["posting"] ?? "home";
@@ -59,7 +59,14 @@ namespace Microsoft.ContentManagement.Publishing
 
 		public bool UserCanModifySite
 		{
-			get { return string.Equals(ConfigurationManager.AppSettings["McmsUserCanModifySite"], "true", StringComparison.OrdinalIgnoreCase); }
+			get { return string.Equals(Setting("McmsUserCanModifySite"), "true", StringComparison.OrdinalIgnoreCase); }
+		}
+
+		/// <summary>The appSettings value, unless a host that runs this API in its own process set
+		/// an AppDomain datum of the same name.</summary>
+		private static string Setting(string name)
+		{
+			return (string)AppDomain.CurrentDomain.GetData(name) ?? ConfigurationManager.AppSettings[name];
 		}
 
 		public string TemporaryUploadFolder

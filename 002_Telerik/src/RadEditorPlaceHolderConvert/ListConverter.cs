@@ -52,12 +52,12 @@ namespace Telerik.RadEditorPlaceHolderConvert
 				string stringList = string.Join(",", (string[]) destinationObj);
 				if(destinationType == typeof(InstanceDescriptor))
 				{
-					// Code serialization emits the joined text through the string(string)
+					// Code serialization emits the joined text through the string(char[])
 					// constructor.
-					ConstructorInfo constructor = typeof(string).GetConstructor(new Type[] {typeof(string)});
+					ConstructorInfo constructor = typeof(string).GetConstructor(new Type[] {typeof(char[])});
 					if(constructor != null)
 					{
-						return new InstanceDescriptor(constructor, new object[] {stringList});
+						return new InstanceDescriptor(constructor, new object[] {stringList.ToCharArray()});
 					}
 				}
 				else if(destinationType == typeof(string))

@@ -60,9 +60,9 @@ namespace Telerik.RadEditorPlaceHolderConvert
 				if(destinationType == typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor))
 				{
 					// Design-time code is written as a new String built from the joined text.
-					ConstructorInfo ci = typeof(String).GetConstructor(new Type[] { typeof(System.String) });
+					ConstructorInfo ci = typeof(String).GetConstructor(new Type[] { typeof(char[]) });
 					if(ci != null)
-						return new InstanceDescriptor(ci,new object[] {valueString});
+						return new InstanceDescriptor(ci,new object[] {valueString.ToCharArray()});
 				}
 				else if(destinationType == typeof(String))
 				{
