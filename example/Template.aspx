@@ -1,4 +1,12 @@
 <%@ Page Language="C#" %>
+<%@ Import Namespace="Microsoft.ContentManagement.Publishing" %>
+<script runat="server">
+	// The Image Manager of the body opens at the Images gallery.
+	void Page_Load(object sender, EventArgs e)
+	{
+		Body.DefaultImageResourceGallery = (ResourceGallery)CmsHttpContext.Current.Searches.GetByPath("/Resources/Images");
+	}
+</script>
 <html>
 <head><title>MCMS template</title></head>
 <body>
