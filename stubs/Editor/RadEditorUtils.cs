@@ -31,16 +31,12 @@ namespace Telerik.WebControls.RadEditorUtils
 		public FileItem(string name, string extension, long length, string location, string url, string tag, PathPermissions permissions)
 		{
 			Name = name;
-			Extension = extension;
-			Length = length;
 			Url = url;
 			Tag = tag;
 			Permissions = permissions;
 		}
 
 		public string Name { get; }
-		public string Extension { get; }
-		public long Length { get; }
 		public string Url { get; }
 		public string Tag { get; }
 		public PathPermissions Permissions { get; }
@@ -52,7 +48,6 @@ namespace Telerik.WebControls.RadEditorUtils
 		public DirectoryItem(string name, string location, string fullPath, string tag, PathPermissions permissions, FileItem[] files, DirectoryItem[] directories)
 		{
 			Name = name;
-			FullPath = fullPath;
 			Tag = tag;
 			Permissions = permissions;
 			Files = files;
@@ -60,7 +55,6 @@ namespace Telerik.WebControls.RadEditorUtils
 		}
 
 		public string Name { get; }
-		public string FullPath { get; }
 		public string Tag { get; }
 		public PathPermissions Permissions { get; }
 		public FileItem[] Files { get; }

@@ -21,7 +21,7 @@ namespace RadEditorMcms.Tests
 		[Fact]
 		public void DropDownsTakeNameValuePairsAndDropAnUnpairedLastEntry()
 		{
-			Cms.Request(Cms.NewRepository(), true);
+			Cms.Request("no-repository", true);
 			RadEditorPlaceHolderControl control = new RadEditorPlaceHolderControl
 			{
 				Fonts = new[] { "Georgia" },
@@ -72,10 +72,10 @@ namespace RadEditorMcms.Tests
 		[Fact]
 		public void LocalTabsDoNothingWithoutRightsToModifyTheSite()
 		{
-			Cms.Request(Cms.NewRepository(), false);
+			Cms.Request("no-repository", false);
 			foreach (object tab in new object[] { new ImageTab(), new AttachmentTab() })
 				tab.GetType().BaseType.GetMethod("uploadButton_ServerClick", Hidden).Invoke(tab, new object[] { null, EventArgs.Empty });
-			Cms.Request(Cms.NewRepository(), true);
+			Cms.Request("no-repository", true);
 			Assert.Throws<TargetInvocationException>(() => typeof(LocalImageInserter).GetMethod("uploadButton_ServerClick", Hidden).Invoke(new ImageTab(), new object[] { null, EventArgs.Empty }));
 		}
 	}

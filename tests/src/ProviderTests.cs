@@ -10,9 +10,14 @@ namespace RadEditorMcms.Tests
 {
 	/// <summary>The rules of McmsContentProvider that the file dialogs rest on (J6-J9), through the
 	/// provider created from the control's type name as the editor creates it.</summary>
-	public class ProviderTests
+	public class ProviderTests : IDisposable
 	{
 		private readonly string _repository = Cms.NewRepository();
+
+		public void Dispose()
+		{
+			System.IO.Directory.Delete(_repository, true);
+		}
 
 		private FileBrowserContentProvider Provider(string selectedTag = null, bool userCanModifySite = true, params string[] filters)
 		{
