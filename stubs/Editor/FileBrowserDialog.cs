@@ -25,6 +25,7 @@ namespace Telerik.WebControls.EditorDialogControls
 		private Panel[] _panels;
 		private Literal _listing;
 		private string _dialog;
+		private string _current;
 
 		public FileBrowserDialog()
 		{
@@ -47,7 +48,7 @@ namespace Telerik.WebControls.EditorDialogControls
 			_provider.DisplayMode = Query("mode") == "" ? FileBrowserDisplayMode.Tree : (FileBrowserDisplayMode)Enum.Parse(typeof(FileBrowserDisplayMode), Query("mode"));
 			if (Query("tag") == "")
 				_provider.SelectedItemTag = Query("selectedUrl") != "" ? _provider.GetPath(Query("selectedUrl")) : Query("PrenavigatedDirectory");
-			string current = string.IsNullOrEmpty(_provider.SelectedItemTag) ? paths.FirstOrDefault() ?? "" : _provider.SelectedItemTag;
+			string current = _current = string.IsNullOrEmpty(_provider.SelectedItemTag) ? paths.FirstOrDefault() ?? "" : _provider.SelectedItemTag;
 
 			_browser = new BaseBrowserControl { ID = "browser", TabHolder = new RadTab { ID = "tabs" } };
 			_browser.DialogParameters = new DialogParameters { { "FileFilters", filters }, { "MaxFileSize", int.Parse(Query("maxSize")) } };
@@ -127,14 +128,15 @@ namespace Telerik.WebControls.EditorDialogControls
 			for (int i = 0; i < _panels.Length; i++)
 				_panels[i].Style["display"] = _browser.TabHolder.Tabs[i].Selected ? "block" : "none";
 			StringBuilder html = new StringBuilder();
-			foreach (string path in Request.QueryString.GetValues("path") ?? new string[0])
-			{
-				if (_provider.DisplayMode == FileBrowserDisplayMode.List)
-					foreach (DirectoryItem directory in _provider.ResolveRootDirectoryAsList(path))
-						AppendDirectory(html, directory);
-				else
+			string[] paths = Request.QueryString.GetValues("path") ?? new string[0];
+			if (_provider.DisplayMode == FileBrowserDisplayMode.CurrentDirectoryOnly)
+				AppendDirectory(html, _provider.ResolveDirectory(_current));
+			else if (_provider.DisplayMode == FileBrowserDisplayMode.List)
+				foreach (DirectoryItem directory in paths.SelectMany(path => _provider.ResolveRootDirectoryAsList(path)))
+					AppendDirectory(html, directory);
+			else
+				foreach (string path in paths)
 					AppendDirectory(html, _provider.ResolveRootDirectoryAsTree(path));
-			}
 			_listing.Text = html.ToString();
 		}
 
