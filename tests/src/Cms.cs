@@ -18,14 +18,12 @@ namespace RadEditorMcms.Tests
 			string folder = Path.Combine(Path.GetTempPath(), "mcms-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(folder, "Resources", "Images", "Icons"));
 			Directory.CreateDirectory(Path.Combine(folder, "Resources", "Documents"));
-			Directory.CreateDirectory(Path.Combine(folder, "Postings"));
 			SaveImage(Path.Combine(folder, "Resources", "Images", "logo.png"), 200, 80);
 			SaveImage(Path.Combine(folder, "Resources", "Images", "photo.JPG"), 20, 20);
 			SaveImage(Path.Combine(folder, "Resources", "Images", "Icons", "icon.png"), 16, 16);
 			File.WriteAllText(Path.Combine(folder, "Resources", "Images", "notes.txt"), "notes");
 			File.WriteAllText(Path.Combine(folder, "Resources", "Documents", "guide.pdf"), "guide");
 			File.WriteAllText(Path.Combine(folder, "resources.xml"), "<resources><resource path=\"/Resources/Images/logo.png\" description=\"The logo\" /></resources>");
-			File.WriteAllText(Path.Combine(folder, "Postings", "home.xml"), "<posting><placeholder name=\"Body\" type=\"Html\" formatting=\"FullFormatting\" /></posting>");
 			return folder;
 		}
 
