@@ -26,6 +26,7 @@ namespace Telerik.WebControls.EditorDialogControls
 		private Literal _listing;
 		private string _dialog;
 		private string _current;
+		private string[] _paths;
 
 		public FileBrowserDialog()
 		{
@@ -41,14 +42,14 @@ namespace Telerik.WebControls.EditorDialogControls
 		{
 			base.OnInit(e);
 			_dialog = Query("dialog");
-			string[] paths = Request.QueryString.GetValues("path") ?? new string[0];
+			_paths = Request.QueryString.GetValues("path") ?? new string[0];
 			string[] filters = Request.QueryString.GetValues("filter") ?? new string[0];
 			_provider = (FileBrowserContentProvider)Activator.CreateInstance(Type.GetType(Query("provider"), true),
-				Context, filters, paths, paths, paths, Query("selectedUrl"), Query("tag"));
+				Context, filters, _paths, _paths, _paths, Query("selectedUrl"), Query("tag"));
 			_provider.DisplayMode = Query("mode") == "" ? FileBrowserDisplayMode.Tree : (FileBrowserDisplayMode)Enum.Parse(typeof(FileBrowserDisplayMode), Query("mode"));
 			if (Query("tag") == "")
 				_provider.SelectedItemTag = Query("selectedUrl") != "" ? _provider.GetPath(Query("selectedUrl")) : Query("PrenavigatedDirectory");
-			string current = _current = string.IsNullOrEmpty(_provider.SelectedItemTag) ? paths.FirstOrDefault() ?? "" : _provider.SelectedItemTag;
+			_current = string.IsNullOrEmpty(_provider.SelectedItemTag) ? _paths.FirstOrDefault() ?? "" : _provider.SelectedItemTag;
 
 			_browser = new BaseBrowserControl { ID = "browser", TabHolder = new RadTab { ID = "tabs" } };
 			_browser.DialogParameters = new DialogParameters { { "FileFilters", filters }, { "MaxFileSize", int.Parse(Query("maxSize")) } };
@@ -60,12 +61,12 @@ namespace Telerik.WebControls.EditorDialogControls
 			foreach (Panel panel in _panels)
 				_browser.Controls.Add(panel);
 			_panels[0].Controls.Add(_listing = new Literal());
-			if ((_provider.ResolveDirectory(current).Permissions & PathPermissions.Upload) != 0)
+			if ((_provider.ResolveDirectory(_current).Permissions & PathPermissions.Upload) != 0)
 			{
 				FileUploader uploader = (FileUploader)LoadControl(Views + "MCMSFileUploader.ascx");
 				uploader.ID = "uploader";
 				uploader.ContentProvider = _provider;
-				uploader.TargetFolder = current;
+				uploader.TargetFolder = _current;
 				uploader.FileFilters = filters;
 				uploader.MaxFileSize = (int)_browser.DialogParameters["MaxFileSize"];
 				_panels[1].Controls.Add(uploader);
@@ -128,14 +129,13 @@ namespace Telerik.WebControls.EditorDialogControls
 			for (int i = 0; i < _panels.Length; i++)
 				_panels[i].Style["display"] = _browser.TabHolder.Tabs[i].Selected ? "block" : "none";
 			StringBuilder html = new StringBuilder();
-			string[] paths = Request.QueryString.GetValues("path") ?? new string[0];
 			if (_provider.DisplayMode == FileBrowserDisplayMode.CurrentDirectoryOnly)
 				AppendDirectory(html, _provider.ResolveDirectory(_current));
 			else if (_provider.DisplayMode == FileBrowserDisplayMode.List)
-				foreach (DirectoryItem directory in paths.SelectMany(path => _provider.ResolveRootDirectoryAsList(path)))
+				foreach (DirectoryItem directory in _paths.SelectMany(path => _provider.ResolveRootDirectoryAsList(path)))
 					AppendDirectory(html, directory);
 			else
-				foreach (string path in paths)
+				foreach (string path in _paths)
 					AppendDirectory(html, _provider.ResolveRootDirectoryAsTree(path));
 			_listing.Text = html.ToString();
 		}
