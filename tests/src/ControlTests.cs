@@ -52,12 +52,16 @@ namespace RadEditorMcms.Tests
 		}
 
 		[Fact]
-		public void UploaderSwallowsMissingRights()
+		public void UploaderSwallowsMissingRightsAndRaisesPreRender()
 		{
 			MCMSFileUploader uploader = new MCMSFileUploader { ContentProvider = new RefusingProvider() };
 			typeof(MCMSFileUploader).GetField("txtDisplayName", Hidden).SetValue(uploader, new TextBox());
 			typeof(MCMSFileUploader).GetField("txtDescription", Hidden).SetValue(uploader, new TextBox());
 			typeof(MCMSFileUploader).GetMethod("StoreFile", Hidden).Invoke(uploader, new object[] { null, "/Resources", "a.png" });
+			bool preRendered = false;
+			uploader.PreRender += delegate { preRendered = true; };
+			typeof(MCMSFileUploader).GetMethod("OnPreRender", Hidden).Invoke(uploader, new object[] { EventArgs.Empty });
+			Assert.True(preRendered);
 		}
 
 		private class ImageTab : LocalImageInserter

@@ -104,15 +104,17 @@ namespace RadEditorMcms.Tests
 		}
 
 		[Fact]
-		public void StoreBitmapStoresIntoTheGalleryOfItsUrl()
+		public void StoreBitmapStoresIntoTheGalleryOfItsUrlInTheGivenFormat()
 		{
 			FileBrowserContentProvider provider = Provider();
 			using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(10, 4))
-				Assert.Equal("small.png", provider.StoreBitmap(bitmap, "/Resources/Images/Icons/small.png", System.Drawing.Imaging.ImageFormat.Png));
+				Assert.Equal("small.jpg", provider.StoreBitmap(bitmap, "/Resources/Images/Icons/small.jpg", System.Drawing.Imaging.ImageFormat.Jpeg));
 			Provider();
-			Resource stored = (Resource)CmsHttpContext.Current.Searches.GetByPath("/Resources/Images/Icons/small.png");
+			Resource stored = (Resource)CmsHttpContext.Current.Searches.GetByPath("/Resources/Images/Icons/small.jpg");
 			Assert.Equal("/Resources/Images/Icons", stored.Parent.Path);
-			Assert.True(stored.Size > 0);
+			using (System.IO.Stream content = stored.OpenReadStream())
+			using (System.Drawing.Image image = System.Drawing.Image.FromStream(content))
+				Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg, image.RawFormat);
 		}
 
 		[Fact]

@@ -58,6 +58,9 @@ namespace RadEditorMcms.Tests
 			Assert.Contains("<p>Short summary</p>", Control(page, "Summary"));
 			Assert.DoesNotContain("<html><p>", page);
 			Assert.DoesNotContain("<textarea", page);
+			File.WriteAllText(Path.Combine(_site.Repository, "Postings", "tokens.xml"), "<posting><placeholder name=\"Body\" type=\"Html\" />" +
+				"<placeholder name=\"Summary\" type=\"Html\"><content>Type ~LT~b~GT~ for bold</content></placeholder></posting>");
+			Assert.Contains("Type ~LT~b~GT~ for bold", Control(_site.Get("Template.aspx?posting=tokens"), "Summary"));
 		}
 
 		[Fact]
@@ -84,7 +87,7 @@ namespace RadEditorMcms.Tests
 		[InlineData("HtmlStyles", "JustifyLeft LinkManager", "Bold FlashManager InsertTable")]
 		[InlineData("NoFormatting", "LinkManager ImageManager", "Bold JustifyLeft InsertCustomLink FontName")]
 		[InlineData("TextMarkup", "Bold Indent", "JustifyLeft FlashManager FormatBlock")]
-		[InlineData("FullFormatting", "Bold JustifyLeft FlashManager", "InsertTable MediaManager FormatStripper")]
+		[InlineData("FullFormatting", "Bold JustifyLeft", "InsertTable FlashManager MediaManager FormatStripper")]
 		public void DefinitionFormattingRemovesItsTools(string formatting, string kept, string removed)
 		{
 			WritePosting("level-" + formatting, "formatting=\"" + formatting + "\"");

@@ -64,6 +64,10 @@ namespace Telerik.RadEditorPlaceHolderConvert
 				{
 					return stringList;
 				}
+				else if(destinationType == typeof(string[]))
+				{
+					return destinationObj;
+				}
 			}
 			return base.ConvertTo(context, culture, destinationObj, destinationType);
 		}

@@ -860,9 +860,10 @@ namespace Telerik.WebControls
 			{
 				if (base.BoundPlaceholder is HtmlPlaceholder)
 				{
-					// UnEscape runs whether or not AllowSpecialTags is set now. Content saved
-					// while it was on still loads as markup after it is turned off.
-					return UnEscape(((HtmlPlaceholder) base.BoundPlaceholder).Html);
+					// UnEscape runs only while AllowSpecialTags is set, so tokens typed as text
+					// without it stay text.
+					string html = ((HtmlPlaceholder) base.BoundPlaceholder).Html;
+					return AllowSpecialTags ? UnEscape(html) : html;
 				}
 				if (base.BoundPlaceholder is XmlPlaceholder)
 				{
@@ -991,7 +992,7 @@ namespace Telerik.WebControls
 				"JustifyLeft", "JustifyCenter", "JustifyRight", "JustifyFull", "InsertOrderedList", "InsertUnorderedList", "InsertFormElement","InsertHorizontalRule","InsertTable","ToggleTableBorder","FormatBlock", "ApplyClass","FontName","FontSize","BackColor", "ForeColor", "FlashManager", "TemplateManager", "MediaManager", "FormatStripper", "InsertParagraph"
 				};
 			string[] unfomattedXML = new string[] {
-				"InsertTable","ToggleTableBorder","BackColor", "ForeColor", "Flash Manager", "MediaManager", "TemplateManager", "FormatStripper", "InsertFormElement"};
+				"InsertTable","ToggleTableBorder","BackColor", "ForeColor", "FlashManager", "MediaManager", "TemplateManager", "FormatStripper", "InsertFormElement"};
 
 			HtmlPlaceholderDefinition placeholderDefinition = ((HtmlPlaceholderDefinition) base.BoundPlaceholder.Definition);
 			switch (placeholderDefinition.Formatting)

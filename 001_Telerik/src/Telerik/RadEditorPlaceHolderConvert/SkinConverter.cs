@@ -68,6 +68,10 @@ namespace Telerik.RadEditorPlaceHolderConvert
 				{
 					return valueString;
 				}
+				else if(destinationType == typeof(String[]))
+				{
+					return destinationObj;
+				}
 			}
 			// Other source or destination types go to the collection converter.
 			return base.ConvertTo(context,culture,destinationObj,destinationType);

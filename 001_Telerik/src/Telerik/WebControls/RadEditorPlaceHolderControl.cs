@@ -1377,9 +1377,10 @@ namespace Telerik.WebControls
 				if (BoundPlaceholder is HtmlPlaceholder)
 				{
 					// Content saved with AllowSpecialTags has its angle brackets stored as ~LT~
-					// and ~GT~; they are restored here on every read, whether or not the flag is
-					// currently set.
-					return UnEscape(((HtmlPlaceholder)BoundPlaceholder).Html);
+					// and ~GT~; they are restored only while the flag is set, so tokens typed as
+					// text without it stay text.
+					string html = ((HtmlPlaceholder)BoundPlaceholder).Html;
+					return (AllowSpecialTags ? UnEscape(html) : html);
 				}
 				else
 				{
@@ -1555,14 +1556,13 @@ namespace Telerik.WebControls
 													 "FontSize", "BackColor", "ForeColor", "FlashManager", "TemplateManager", "MediaManager", "FormatStripper", "InsertParagraph"};
 
 			string[] tools_simple = new string[]
-													{"InsertTable","ToggleTableBorder", "BackColor", "ForeColor", "Flash Manager","MediaManager" , "TemplateManager", "FormatStripper", "InsertFormElement" };
+													{"InsertTable","ToggleTableBorder", "BackColor", "ForeColor", "FlashManager","MediaManager" , "TemplateManager", "FormatStripper", "InsertFormElement" };
 
 			//tools to be removed 
 
 			HtmlPlaceholderDefinition def = ((HtmlPlaceholderDefinition)BoundPlaceholder.Definition);
 			// Each formatting level removes a different set of tools. The lists are matched
-			// against CommandName exactly, so an entry such as "Flash Manager" with a space
-			// matches only a tool of exactly that name.
+			// against CommandName exactly.
 			switch (def.Formatting)
 			{
 

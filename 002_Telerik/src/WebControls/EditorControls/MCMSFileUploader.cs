@@ -33,6 +33,7 @@ namespace Telerik.WebControls.EditorControls
 
 		protected override void OnPreRender(EventArgs e)
 		{
+			base.OnPreRender(e);
 			// Clearing the fields before render means each upload starts blank.
 			this.txtDisplayName.Text = string.Empty;
 			this.txtDescription.Text = string.Empty;

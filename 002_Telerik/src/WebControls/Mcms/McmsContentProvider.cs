@@ -152,12 +152,12 @@ namespace Telerik.WebControls.Mcms
         }
 
         /// <summary>
-        /// This is a plain prefix test on the path strings, so the gallery's own path counts as a
-        /// parent of itself.
+        /// A prefix test on whole path segments, so the gallery's own path counts as a parent of
+        /// itself and "/a/bc" is not below "/a/b".
         /// </summary>
         private bool IsParentOf(ResourceGallery gallery, string itemPath)
         {
-            return gallery != null && itemPath.IndexOf(gallery.Path) == 0;
+            return gallery != null && (itemPath + "/").IndexOf(gallery.Path + "/") == 0;
         }
 
         /// <summary>
@@ -274,17 +274,19 @@ namespace Telerik.WebControls.Mcms
 
             string temporaryFile = Path.Combine(Context.TemporaryUploadFolder, filename);
 
-            bitmap.Save(temporaryFile);
+            bitmap.Save(temporaryFile, format);
 
-            ResourceGallery gallery = (ResourceGallery)GetResourceGalleryItem(galleryPath);
+            try
+            {
+                ResourceGallery gallery = (ResourceGallery)GetResourceGalleryItem(galleryPath);
 
-            string resultant = StoreTempFile(temporaryFile, filename, gallery, string.Empty, string.Empty);
-
-            // The temporary copy is removed only after StoreTempFile returns. If storing throws,
-            // the file stays in the upload folder.
-            File.Delete(temporaryFile);
-
-            return resultant;
+                return StoreTempFile(temporaryFile, filename, gallery, string.Empty, string.Empty);
+            }
+            finally
+            {
+                // The temporary copy is removed whether storing succeeds or throws.
+                File.Delete(temporaryFile);
+            }
         }
 
         /// <summary>
@@ -347,9 +349,16 @@ namespace Telerik.WebControls.Mcms
 
             file.SaveAs(temporaryFile);
 
-            ResourceGallery gallery = (ResourceGallery)Context.Searches.GetByPath(path);
+            try
+            {
+                ResourceGallery gallery = (ResourceGallery)Context.Searches.GetByPath(path);
 
-            return StoreTempFile(temporaryFile, fileName, gallery, arguments[0], arguments[1]);
+                return StoreTempFile(temporaryFile, fileName, gallery, arguments[0], arguments[1]);
+            }
+            finally
+            {
+                File.Delete(temporaryFile);
+            }
         }
 
         /// <summary>

@@ -38,6 +38,7 @@ namespace Telerik.WebControls.EditorControls
 		/// </summary>
 		protected override void OnPreRender(EventArgs e)
 		{
+			base.OnPreRender(e);
 			txtDisplayName.Text = String.Empty;
 			txtDescription.Text = String.Empty;
 		}

@@ -161,10 +161,11 @@ namespace Telerik.WebControls.Mcms
 
 		private bool IsParentOf(ResourceGallery gallery, string itemPath)
 		{
-            // Prefix test: true when the item path starts with the gallery path, e.g. gallery
-            // "/Resources/Images" and item "/Resources/Images/Logos". This is what limits
-            // expansion to galleries along the selected item's path.
-            return (gallery != null) && (itemPath.IndexOf(gallery.Path) == 0);
+            // True when the item is the gallery or lies below it, e.g. gallery
+            // "/Resources/Images" and item "/Resources/Images/Logos" (but not
+            // "/Resources/ImagesOld"). This is what limits expansion to galleries along the
+            // selected item's path.
+            return (gallery != null) && ((itemPath + "/").IndexOf(gallery.Path + "/") == 0);
 		}
 
 		private DirectoryItem[] GetGalleries(ResourceGallery gallery)
@@ -263,15 +264,18 @@ namespace Telerik.WebControls.Mcms
 			string path = url.Substring(0, url.Length - fileName.Length);
 
 			string tempFile = Path.Combine(Context.TemporaryUploadFolder, fileName);
-			bitmap.Save(tempFile);
+			bitmap.Save(tempFile, format);
 
-			ResourceGallery gallery = (ResourceGallery)GetResourceGalleryItem(path);
-			string result = StoreTempFile(tempFile, fileName, gallery, String.Empty, String.Empty);
-
-			// Removed only after StoreTempFile has committed the content.
-			File.Delete(tempFile);
-
-			return result;
+			try
+			{
+				ResourceGallery gallery = (ResourceGallery)GetResourceGalleryItem(path);
+				return StoreTempFile(tempFile, fileName, gallery, String.Empty, String.Empty);
+			}
+			finally
+			{
+				// Removed once StoreTempFile has taken the content, or has failed.
+				File.Delete(tempFile);
+			}
 		}
 
 
@@ -319,10 +323,17 @@ namespace Telerik.WebControls.Mcms
 			string tempFile = Path.Combine(Context.TemporaryUploadFolder, fileName);
 			file.SaveAs(tempFile);
 
-			ResourceGallery gallery =  (ResourceGallery)Context.Searches.GetByPath(path);
+			try
+			{
+				ResourceGallery gallery =  (ResourceGallery)Context.Searches.GetByPath(path);
 
-			// arguments must hold at least two entries: the description, then the display name.
-			return StoreTempFile(tempFile, fileName, gallery, arguments[0], arguments[1]);
+				// arguments must hold at least two entries: the description, then the display name.
+				return StoreTempFile(tempFile, fileName, gallery, arguments[0], arguments[1]);
+			}
+			finally
+			{
+				File.Delete(tempFile);
+			}
 		}
 
 		/// <summary>

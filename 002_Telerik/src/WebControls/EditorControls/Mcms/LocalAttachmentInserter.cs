@@ -134,12 +134,17 @@ namespace Telerik.WebControls.EditorControls.Mcms
 							fileName = Path.GetFileName(fileName);
 							var localTempFilePath = Path.Combine(context.TemporaryUploadFolder, fileName);
 							LocalFileUpload.PostedFile.SaveAs(localTempFilePath);
-							// The temporary copy is removed only after the content store has taken
-							// the file and the commit has succeeded. If either throws, the
-							// temporary file remains.
-							this.newFileName = context.AcceptBinaryFile(localTempFilePath);
-							context.CommitAll();
-							File.Delete(localTempFilePath);
+							// The temporary copy is removed once the content store has taken the
+							// file and committed it, or has failed.
+							try
+							{
+								this.newFileName = context.AcceptBinaryFile(localTempFilePath);
+								context.CommitAll();
+							}
+							finally
+							{
+								File.Delete(localTempFilePath);
+							}
 
 							// look for existence of startup script to prevent double insertion
 							if (!Page.ClientScript.IsStartupScriptRegistered("AttachmentInserter"))

@@ -123,10 +123,16 @@ namespace Telerik.WebControls.EditorControls.Mcms
 					fileName = Path.GetFileName(fileName);
 					var localTempFilePath = Path.Combine(context.TemporaryUploadFolder, fileName);
 					LocalImageFileUpload.PostedFile.SaveAs(localTempFilePath);
-					// The temporary file is deleted only after a successful accept and commit.
-					this.newFileName = context.AcceptBinaryFile(localTempFilePath);
-					context.CommitAll();
-					File.Delete(localTempFilePath);
+					// The temporary file is deleted after the accept and commit, whether or not they succeed.
+					try
+					{
+						this.newFileName = context.AcceptBinaryFile(localTempFilePath);
+						context.CommitAll();
+					}
+					finally
+					{
+						File.Delete(localTempFilePath);
+					}
 
 					// look for existence of startup script to prevent double insertion
 					if (!Page.ClientScript.IsStartupScriptRegistered("ImageInserter"))

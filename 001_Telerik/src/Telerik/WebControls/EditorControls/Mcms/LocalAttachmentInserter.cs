@@ -142,12 +142,18 @@ namespace Telerik.WebControls.EditorControls.Mcms
 					this.LocalFileUpload.PostedFile.SaveAs(fullFileName);
 				
 					#region Add file to mcms atachment gallery.
-					// The returned name is what the client script inserts into the page.
-					this.newFileName = CmsHttpContext.Current.AcceptBinaryFile(fullFileName);
-					// This code will commit the file to a resource gallery.
-					CmsHttpContext.Current.CommitAll();
-					// Delete the temporary file (it is no longer needed).
-					File.Delete(fullFileName);
+					try
+					{
+						// The returned name is what the client script inserts into the page.
+						this.newFileName = CmsHttpContext.Current.AcceptBinaryFile(fullFileName);
+						// This code will commit the file to a resource gallery.
+						CmsHttpContext.Current.CommitAll();
+					}
+					finally
+					{
+						// Delete the temporary file (it is no longer needed).
+						File.Delete(fullFileName);
+					}
 					#endregion
 					
 					// The key limits the insert script to one registration per request.

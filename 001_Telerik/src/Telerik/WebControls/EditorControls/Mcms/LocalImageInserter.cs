@@ -125,12 +125,18 @@ namespace Telerik.WebControls.EditorControls.Mcms
 					this.LocalImageFileUpload.PostedFile.SaveAs(fullFileName);
 					
 					#region Add image to mcms gallery.
-					// The returned name is what the client script inserts as the image source.
-					this.newFileName = CmsHttpContext.Current.AcceptBinaryFile(fullFileName);
-					// This code will commit the file to a resource gallery.
-					CmsHttpContext.Current.CommitAll();
-					// Delete the temporary file (it is no longer needed).
-					File.Delete(fullFileName);
+					try
+					{
+						// The returned name is what the client script inserts as the image source.
+						this.newFileName = CmsHttpContext.Current.AcceptBinaryFile(fullFileName);
+						// This code will commit the file to a resource gallery.
+						CmsHttpContext.Current.CommitAll();
+					}
+					finally
+					{
+						// Delete the temporary file (it is no longer needed).
+						File.Delete(fullFileName);
+					}
 					#endregion
 					
 					if (!this.Page.IsStartupScriptRegistered("ImageInserter")) 
