@@ -6,7 +6,7 @@ using Xunit;
 
 namespace RadEditorMcms.Tests
 {
-	/// <summary>J12: the design-time converters, as a designer reaches them.</summary>
+	/// <summary>The design-time converters, as a designer reaches them.</summary>
 	public class ConverterTests
 	{
 		private static PropertyDescriptor Property(string name)

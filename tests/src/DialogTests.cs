@@ -8,7 +8,7 @@ using Xunit;
 
 namespace RadEditorMcms.Tests
 {
-	/// <summary>The editor's file dialogs, opened from the editor's links (J6-J11).</summary>
+	/// <summary>The editor's file dialogs, opened from the editor's links.</summary>
 	[Collection("site")]
 	public class DialogTests
 	{

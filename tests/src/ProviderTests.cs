@@ -8,7 +8,7 @@ using Xunit;
 
 namespace RadEditorMcms.Tests
 {
-	/// <summary>The rules of McmsContentProvider that the file dialogs rest on (J6-J9), through the
+	/// <summary>The rules of McmsContentProvider that the file dialogs rest on, through the
 	/// provider created from the control's type name as the editor creates it.</summary>
 	public class ProviderTests : IDisposable
 	{

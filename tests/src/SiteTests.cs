@@ -7,8 +7,8 @@ using Xunit;
 
 namespace RadEditorMcms.Tests
 {
-	/// <summary>The jobs through the example site: the template page (J1-J4) and the editor's file
-	/// dialogs (J6-J11).</summary>
+	/// <summary>The jobs through the example site: the template page and the editor's file
+	/// dialogs.</summary>
 	[CollectionDefinition("site")]
 	public class SiteCollection : ICollectionFixture<Site>
 	{

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace RadEditorMcms.Tests
 {
-	/// <summary>J5: the plain text of the content.</summary>
+	/// <summary>The plain text of the content.</summary>
 	public class TextTests
 	{
 		private static string TextOf(string html)
