@@ -34,18 +34,18 @@ namespace Telerik.WebControls.Mcms
                 return SelectedItemTag;
             }
         }
-        private PropertyInfo _canUseForAuthoringPropery;
+        private PropertyInfo _canUseForAuthoringProperty;
 
-        private PropertyInfo CanUseForAuthoringPropery
+        private PropertyInfo CanUseForAuthoringProperty
         {
-            get { return _canUseForAuthoringPropery; }
+            get { return _canUseForAuthoringProperty; }
         }
 
         public McmsContentProvider(HttpContext context, string[] searchPatterns, string[] viewPaths, string[] uploadPaths, string[] deletePaths, string selectedUrl, string selectedItemTag)
             : base(context, searchPatterns, viewPaths, uploadPaths, deletePaths, selectedUrl, selectedItemTag)
         {
             //MCMS doesn't always return Resource.CanUseForAuthoring
-            _canUseForAuthoringPropery = typeof(Resource).GetProperty("CanUseForAuthoring");
+            _canUseForAuthoringProperty = typeof(Resource).GetProperty("CanUseForAuthoring");
 
         }
 
@@ -91,13 +91,7 @@ namespace Telerik.WebControls.Mcms
             if (gallery != null)
                 return GetDirectoryItem(gallery, resources, galleries);
             FileItem fileItemNoPermission = new FileItem("NO PERMISSION", "", 0, string.Empty, "/", "/", PathPermissions.Read);
-            string myString = "NO PERMISSION";
-            string str2 = string.Empty;
-            string str3 = "/";
-            string str4 = "/";
-            PathPermissions none = PathPermissions.Read;
-            FileItem[] items = new[] { fileItemNoPermission };
-            return new DirectoryItem(myString, str2, str3, str4, none, items, new DirectoryItem[0]);
+            return new DirectoryItem("NO PERMISSION", string.Empty, "/", "/", PathPermissions.Read, new[] { fileItemNoPermission }, new DirectoryItem[0]);
         }
 
         /// <summary>
@@ -136,9 +130,9 @@ namespace Telerik.WebControls.Mcms
 
             try
             {
-                if (CanUseForAuthoringPropery != null)
+                if (CanUseForAuthoringProperty != null)
                 {
-                    object value = CanUseForAuthoringPropery.GetValue(resource, null);
+                    object value = CanUseForAuthoringProperty.GetValue(resource, null);
 
                     if (value != null)
                         resultant = (bool)value;
@@ -203,7 +197,7 @@ namespace Telerik.WebControls.Mcms
 
             foreach (Resource resource in resources)
             {
-                if (CanUseForAuthoring(resource) && isAllowed(resource))
+                if (CanUseForAuthoring(resource) && IsAllowed(resource))
                     results.Add(GetFileItem(resource));
             }
 
@@ -215,7 +209,7 @@ namespace Telerik.WebControls.Mcms
         /// the patterns themselves must be in lower case. A name without an extension becomes "*",
         /// which matches only a literal "*" pattern.
         /// </summary>
-        private bool isAllowed(Resource resource)
+        private bool IsAllowed(Resource resource)
         {
             String searchPattern = "*" + Path.GetExtension(resource.Name);
 
@@ -225,7 +219,7 @@ namespace Telerik.WebControls.Mcms
 
         private FileItem GetFileItem(Resource resource)
         {
-            return new FileItem(resource.Name, Path.GetExtension(resource.Name), (long)resource.Size, string.Empty, resource.Url, resource.Path, GetPermissions(resource)) { Attributes = new[] { resource.Description } };
+            return new FileItem(resource.Name, Path.GetExtension(resource.Name), resource.Size, string.Empty, resource.Url, resource.Path, GetPermissions(resource)) { Attributes = new[] { resource.Description } };
         }
 
         public override string GetFileName(string url)

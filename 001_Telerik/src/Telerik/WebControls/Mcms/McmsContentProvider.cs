@@ -23,11 +23,11 @@ namespace Telerik.WebControls.Mcms
 		{
 			// Resolved once by reflection; stays null when Resource has no CanUseForAuthoring
 			// property, and then every resource counts as usable for authoring.
-			_canUseForAuthoringPropery = typeof(Resource).GetProperty("CanUseForAuthoring");
+			_canUseForAuthoringProperty = typeof(Resource).GetProperty("CanUseForAuthoring");
 		}
 
-		private PropertyInfo _canUseForAuthoringPropery;
-		#region CMS AO Initialization Properies & Methods
+		private PropertyInfo _canUseForAuthoringProperty;
+		#region CMS AO Initialization Properties & Methods
 		/// <summary>
 		/// Gets the CMS Context for the current request.
 		/// </summary>
@@ -48,15 +48,15 @@ namespace Telerik.WebControls.Mcms
             }
 		}
 
-		private PropertyInfo CanUseForAuthoringPropery
+		private PropertyInfo CanUseForAuthoringProperty
 		{
-			get { return _canUseForAuthoringPropery; }
+			get { return _canUseForAuthoringProperty; }
 		}
 
 
 		#endregion
 
-		#region FileBrowserContentProvider Implementaton
+		#region FileBrowserContentProvider Implementation
 		/// <summary>
 		/// Gets the root <see cref="Telerik.WebControls.RadEditorUtils.DirectoryItem"/> passed from RadEditor when in Tree view mode.
 		/// </summary>
@@ -149,10 +149,10 @@ namespace Telerik.WebControls.Mcms
 			bool useForAuthoring = true;
 			try
 			{
-				if (CanUseForAuthoringPropery != null)
+				if (CanUseForAuthoringProperty != null)
 				{
-					Object cUFA = CanUseForAuthoringPropery.GetValue(resource, null);
-					if (cUFA != null) useForAuthoring = (bool)cUFA;
+					Object value = CanUseForAuthoringProperty.GetValue(resource, null);
+					if (value != null) useForAuthoring = (bool)value;
 				}
 			}	
 			catch (Exception) {}
@@ -203,7 +203,7 @@ namespace Telerik.WebControls.Mcms
 			ArrayList list = new ArrayList();
 			foreach (Resource resource in resources)
 			{
-				if (CanUseForAuthoring(resource) && isAllowed(resource))
+				if (CanUseForAuthoring(resource) && IsAllowed(resource))
 				{
 					list.Add(GetFileItem(resource));
 				}
@@ -212,12 +212,12 @@ namespace Telerik.WebControls.Mcms
 			return (FileItem[])list.ToArray(typeof(FileItem));
 		}
 
-		private bool isAllowed(Resource resource)
+		private bool IsAllowed(Resource resource)
 		{
 			// The extension is lowercased but the patterns are compared as given. "*.*" admits
 			// every file. "Logo.PNG" gives "*.png", and a name without an extension gives "*".
 			string pattern = "*" + Path.GetExtension(resource.Name);
-			return Array.IndexOf(SearchPatterns, "*.*") >= 0 || Array.IndexOf(SearchPatterns, pattern.ToLower()) >= 0 ? true : false;
+			return Array.IndexOf(SearchPatterns, "*.*") >= 0 || Array.IndexOf(SearchPatterns, pattern.ToLower()) >= 0;
 		}
 
 		private FileItem GetFileItem(Resource resource)
@@ -284,11 +284,11 @@ namespace Telerik.WebControls.Mcms
 			// If the URL has at least six '/'-separated parts, part 5 is wrapped in braces and
 			// tried as a GUID. Otherwise, or when it is not a GUID, the URL is looked up as a
 			// path.
-			string[] arr = url.Split('/');
+			string[] parts = url.Split('/');
 			
-			if (arr.Length > 5)
+			if (parts.Length > 5)
 			{	
-				string guid = String.Format("{{{0}}}",arr[5]);
+				string guid = String.Format("{{{0}}}",parts[5]);
 				if (IsGuid(guid))
 					return (ResourceGalleryItem)Context.Searches.GetByGuid(guid); 	
 			}
@@ -308,7 +308,7 @@ namespace Telerik.WebControls.Mcms
 		{
 			try
 			{
-				Guid temp = new Guid(guidString);
+				new Guid(guidString);
 			}
 			catch (Exception)
 			{
