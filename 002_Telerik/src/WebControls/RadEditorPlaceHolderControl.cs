@@ -988,10 +988,10 @@ namespace Telerik.WebControls
 				"Bold", "Italic","Underline","StrikeThrough","Superscript","Subscript","JustifyLeft", "JustifyCenter", 
 				"JustifyRight", "JustifyFull", "InsertOrderedList", "InsertUnorderedList", "Outdent", "Indent", "InsertCustomLink", 
 				"InsertHorizontalRule","InsertTable","ToggleTableBorder","FormatBlock","ApplyClass","FontName","FontSize","BackColor", "ForeColor", "FlashManager", "ModuleManager", "InsertFormElement", "MediaManager", "TemplateManager","FormatStripper","InsertParagraph"};
-			string[] redactableXMLTools = new string[] {
+			string[] authoringFormattingTools = new string[] {
 				"JustifyLeft", "JustifyCenter", "JustifyRight", "JustifyFull", "InsertOrderedList", "InsertUnorderedList", "InsertFormElement","InsertHorizontalRule","InsertTable","ToggleTableBorder","FormatBlock", "ApplyClass","FontName","FontSize","BackColor", "ForeColor", "FlashManager", "TemplateManager", "MediaManager", "FormatStripper", "InsertParagraph"
 				};
-			string[] unfomattedXML = new string[] {
+			string[] noAuthoringFormattingTools = new string[] {
 				"InsertTable","ToggleTableBorder","BackColor", "ForeColor", "FlashManager", "MediaManager", "TemplateManager", "FormatStripper", "InsertFormElement"};
 
 			HtmlPlaceholderDefinition placeholderDefinition = ((HtmlPlaceholderDefinition) base.BoundPlaceholder.Definition);
@@ -1007,10 +1007,10 @@ namespace Telerik.WebControls
 					RemoveTools(unformattedHtmlTools);
 					break;
 				case HtmlPlaceholderDefinition.SourceFormatting.AuthoringFormatting:
-					RemoveTools(redactableXMLTools);
+					RemoveTools(authoringFormattingTools);
 					break;
 				case HtmlPlaceholderDefinition.SourceFormatting.NoAuthoringFormatting:
-					RemoveTools(unfomattedXML);
+					RemoveTools(noAuthoringFormattingTools);
 					break;
 			}
 			if (!placeholderDefinition.AllowHyperlinks)

@@ -521,11 +521,11 @@ namespace Telerik.WebControls
 		{
 			set
 			{
-				((Telerik.WebControls.RadSpell)htmlEditControl.RadSpell).DictionaryLanguage = value;
+				htmlEditControl.RadSpell.DictionaryLanguage = value;
 			}
 			get
 			{
-				return ((Telerik.WebControls.RadSpell)htmlEditControl.RadSpell).DictionaryLanguage;
+				return htmlEditControl.RadSpell.DictionaryLanguage;
 			}
 		}
 
@@ -1539,23 +1539,23 @@ namespace Telerik.WebControls
 
 		private void SetEditorTools()
 		{
-			string[] tools_all = new string[]{ 
+			string[] htmlStylesTools = new string[]{ 
 												 "Bold", "Italic", "Underline", "StrikeThrough", "Superscript", "Subscript", "InsertTable", "ToggleTableBorder", 
 												 "BackColor", "ForeColor", "FlashManager", "ModuleManager", "MediaManager" , "TemplateManager", "FormatStripper", "InsertFormElement"};
 
-			string[] tools_stylesheets = new string[]{ 
+			string[] noFormattingTools = new string[]{ 
 														 "Bold", "Italic", "Underline", "StrikeThrough", "Superscript", "Subscript", "JustifyLeft", 
 														 "JustifyCenter", "JustifyRight", "JustifyFull", "InsertOrderedList", "InsertUnorderedList", 
 														 "Outdent", "Indent", "InsertCustomLink", "InsertHorizontalRule", "InsertTable", 
 														 "ToggleTableBorder", "FormatBlock", "ApplyClass", "FontName", "FontSize", 
 														 "BackColor", "ForeColor", "FlashManager", "ModuleManager",  "InsertFormElement","MediaManager" , "TemplateManager", "FormatStripper", "InsertParagraph"};
 
-			string[] tools_defaults = new string[]{ 
+			string[] textMarkupTools = new string[]{ 
 													 "JustifyLeft", "JustifyCenter", "JustifyRight", "JustifyFull", "InsertOrderedList", 
 													 "InsertUnorderedList", "InsertFormElement", "InsertHorizontalRule", "InsertTable", "ToggleTableBorder", "FormatBlock", "ApplyClass", "FontName", 
 													 "FontSize", "BackColor", "ForeColor", "FlashManager", "TemplateManager", "MediaManager", "FormatStripper", "InsertParagraph"};
 
-			string[] tools_simple = new string[]
+			string[] fullFormattingTools = new string[]
 													{"InsertTable","ToggleTableBorder", "BackColor", "ForeColor", "FlashManager","MediaManager" , "TemplateManager", "FormatStripper", "InsertFormElement" };
 
 			//tools to be removed 
@@ -1567,24 +1567,24 @@ namespace Telerik.WebControls
 			{
 
 				case Microsoft.ContentManagement.Publishing.Extensions.Placeholders.HtmlPlaceholderDefinition.SourceFormatting.HtmlStyles:
-					RemoveTools(tools_all);   
+					RemoveTools(htmlStylesTools);   
 					break;
 				case Microsoft.ContentManagement.Publishing.Extensions.Placeholders.HtmlPlaceholderDefinition.SourceFormatting.NoFormatting:
 					// Without any formatting, HTML mode is hidden too, so markup cannot be typed
 					// directly.
 					htmlEditControl.ShowHtmlMode = false;
-					RemoveTools(tools_stylesheets);
+					RemoveTools(noFormattingTools);
 					break;
 				case Microsoft.ContentManagement.Publishing.Extensions.Placeholders.HtmlPlaceholderDefinition.SourceFormatting.TextMarkup:
-					RemoveTools(tools_defaults);
+					RemoveTools(textMarkupTools);
 					break;
 				case Microsoft.ContentManagement.Publishing.Extensions.Placeholders.HtmlPlaceholderDefinition.SourceFormatting.FullFormatting:
-					RemoveTools(tools_simple);
+					RemoveTools(fullFormattingTools);
 					break;
 			}
 
 			//hyperlinks
-			if (((HtmlPlaceholderDefinition)BoundPlaceholder.Definition).AllowHyperlinks == false)
+			if (def.AllowHyperlinks == false)
 			{
 				RemoveTool(htmlEditControl, "InsertCustomLink");
 
@@ -1594,13 +1594,13 @@ namespace Telerik.WebControls
 			}
 
 			//images
-			if (((HtmlPlaceholderDefinition)BoundPlaceholder.Definition).AllowImages == false)
+			if (def.AllowImages == false)
 			{
 				RemoveTool(htmlEditControl, "ImageManager");
 				RemoveTool(htmlEditControl, "AbsolutePosition");
 				RemoveTool(htmlEditControl, "ImageMapDialog");
 			}
-			if (((HtmlPlaceholderDefinition)BoundPlaceholder.Definition).AllowAttachments == false)
+			if (def.AllowAttachments == false)
 			{
 				RemoveTool(htmlEditControl, "DocumentManager");
 			}
@@ -1840,7 +1840,7 @@ namespace Telerik.WebControls
 					FillImageDialogCallerRelatedParameters(new RadEditorUtils.InternalDialogParameters());
 				htmlEditControl.InternalParameters["ImageMapDialog"] = FillImageDialogCallerRelatedParameters(new RadEditorUtils.InternalDialogParameters());
 				htmlEditControl.InternalParameters["SetTableProperties"] =FillImageDialogCallerRelatedParameters(new RadEditorUtils.InternalDialogParameters());
-				htmlEditControl.InternalParameters["SetCellProperties"]=FillImageDialogCallerRelatedParameters(new RadEditorUtils.InternalDialogParameters());;
+				htmlEditControl.InternalParameters["SetCellProperties"]=FillImageDialogCallerRelatedParameters(new RadEditorUtils.InternalDialogParameters());
 				htmlEditControl.InternalParameters["InsertTable"]=FillImageDialogCallerRelatedParameters(new RadEditorUtils.InternalDialogParameters());
 				// SetImageProperties keeps its existing parameter object and is filled in place,
 				// while the other dialogs get new ones.
@@ -1849,15 +1849,15 @@ namespace Telerik.WebControls
 			if(htmlEditControl.RadSpell!=null)
 			{
 
-				RadSpell r = (RadSpell) htmlEditControl.RadSpell;
+				RadSpell spell = htmlEditControl.RadSpell;
 
 				// The Word provider is only switched on; when the flag is false, RadSpell keeps
 				// whatever provider it already has.
 				if(_useWordDictionary)
-					r.SpellCheckProvider = SpellCheckProvider.MicrosoftWordProvider; 
+					spell.SpellCheckProvider = SpellCheckProvider.MicrosoftWordProvider; 
 
 				
-				r.DialogParametersMode = Telerik.WebControls.Spell.DialogParametersMode.CallerPassedNothing;
+				spell.DialogParametersMode = Telerik.WebControls.Spell.DialogParametersMode.CallerPassedNothing;
 			}
 
 				// This runs after the toolbars are final, so only manager tools still present
