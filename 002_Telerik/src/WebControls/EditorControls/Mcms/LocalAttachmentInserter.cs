@@ -62,15 +62,15 @@ namespace Telerik.WebControls.EditorControls.Mcms
 			// The cast throws if the grandparent is not a BaseBrowserControl. When
 			// DialogParameters is null, filters, size and tab stay unset, and a later upload would
 			// fail in CheckType or SetErrorMessage.
-			BaseBrowserControl ctlLocalImageInserter = (BaseBrowserControl)this.Parent.Parent;
+			BaseBrowserControl browser = (BaseBrowserControl)this.Parent.Parent;
 			// Initialization values here
-			if (ctlLocalImageInserter.DialogParameters != null)
+			if (browser.DialogParameters != null)
 			{
-				this.TabHolder = ctlLocalImageInserter.TabHolder;
-				this.FileFilters = (string[])ctlLocalImageInserter.DialogParameters["FileFilters"];
+				this.TabHolder = browser.TabHolder;
+				this.FileFilters = (string[])browser.DialogParameters["FileFilters"];
 				this.allowedLocalFileExtensions.Text =
 					String.Join(", ", this.FileFilters);
-				this.MaxFileSize = (int)ctlLocalImageInserter.DialogParameters["MaxFileSize"];
+				this.MaxFileSize = (int)browser.DialogParameters["MaxFileSize"];
 				localFileMessage.InnerHtml = "<script language=\"javascript\">var isLocalErrorVisible=false;</script>";
 				// The limit is in bytes and is shown in kilobytes, rounded: 1536000 shows as 1500.
 				this.maxLocalFileSize.Text = Math.Round((double)this.MaxFileSize / 1024).ToString();
@@ -97,7 +97,7 @@ namespace Telerik.WebControls.EditorControls.Mcms
 			sb.AppendFormat("var LocalFileUploadID = '{0}';", LocalFileUpload.ClientID);
 			sb.AppendFormat("var theDropDown = document.getElementById('{0}');",
 				ddlLocalLinkTarget.ClientID);
-			sb.AppendFormat("theDropDown.options[0].text = localization.Target;");
+			sb.Append("theDropDown.options[0].text = localization.Target;");
 			sb.Append("</script>");
 			return sb.ToString();
 		}
@@ -169,8 +169,8 @@ namespace Telerik.WebControls.EditorControls.Mcms
 			// isLocalErrorVisible is reset in OnLoad on each request.
 			this.localFileMessage.InnerHtml += String.Format("<script language=\"javascript\">localization.showText('{0}');var isLocalErrorVisible=true;</script>", errorMessageLabel);
 			// select the error tab
-			((Tab)TabHolder.Tabs[0]).Selected = false;
-			((Tab)TabHolder.Tabs[2]).Selected = true;
+			TabHolder.Tabs[0].Selected = false;
+			TabHolder.Tabs[2].Selected = true;
 		}
 
 		/// <summary>

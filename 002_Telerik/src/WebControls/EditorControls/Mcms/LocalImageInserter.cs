@@ -65,14 +65,14 @@ namespace Telerik.WebControls.EditorControls.Mcms
 			base.OnLoad(e);
 			// The cast throws if the grandparent is another control type. If DialogParameters is
 			// null, nothing is initialised and an upload would later fail.
-			BaseBrowserControl ctlLocalImageInserter = (BaseBrowserControl)this.Parent.Parent;
+			BaseBrowserControl browser = (BaseBrowserControl)this.Parent.Parent;
 			// Initialization values here
-			if (ctlLocalImageInserter.DialogParameters != null)
+			if (browser.DialogParameters != null)
 			{
-				this.TabHolder = ctlLocalImageInserter.TabHolder;
-				this.FileFilters = (string[])ctlLocalImageInserter.DialogParameters["FileFilters"];
+				this.TabHolder = browser.TabHolder;
+				this.FileFilters = (string[])browser.DialogParameters["FileFilters"];
 				this.allowedLocalFileExtensions.Text = String.Join(", ", this.FileFilters);
-				this.MaxFileSize = (int)ctlLocalImageInserter.DialogParameters["MaxFileSize"];
+				this.MaxFileSize = (int)browser.DialogParameters["MaxFileSize"];
 				this.localImageMessage.InnerHtml = "<script language=\"javascript\">var isLocalErrorVisible=false;</script>";
 				// The byte limit is shown in kilobytes: 102400 shows as 100.
 				this.maxLocalImageSize.Text = Math.Round((double)this.MaxFileSize / 1024).ToString();
@@ -153,8 +153,8 @@ namespace Telerik.WebControls.EditorControls.Mcms
 			this.localImageMessageHolderRow.Visible = true;
 			this.localImageMessage.InnerHtml += String.Format("<script language=\"javascript\">localization.showText('{0}');var isLocalErrorVisible=true;</script>", errorMessageLabel);
 			// select the error tab
-			((Tab)TabHolder.Tabs[0]).Selected = false;
-			((Tab)TabHolder.Tabs[2]).Selected = true;
+			TabHolder.Tabs[0].Selected = false;
+			TabHolder.Tabs[2].Selected = true;
 		}
 
 		/// <summary>

@@ -98,7 +98,7 @@ namespace Telerik.WebControls.EditorControls.Mcms
 
 			// Fixing the "[Select a target]" text bug when inserting a link for second time.
 			js.AppendFormat("var theDropDown = document.getElementById('{0}');", this.ddlLocalLinkTarget.ClientID);
-			js.AppendFormat("theDropDown.options[0].text = localization.Target;", "");
+			js.Append("theDropDown.options[0].text = localization.Target;");
 
 			js.Append("</script>");
 
@@ -134,7 +134,7 @@ namespace Telerik.WebControls.EditorControls.Mcms
 					string systemFileName= this.LocalFileUpload.PostedFile.FileName;
 					// Some browsers post the full client path; keeping the text after the last
 					// backslash leaves only the file name.
-					systemFileName = systemFileName.Substring(systemFileName.LastIndexOf("\\"            ) + 1);
+					systemFileName = systemFileName.Substring(systemFileName.LastIndexOf("\\") + 1);
 					systemFileName = Path.GetFileName(systemFileName);
 					// The file is staged in the temporary upload folder because AcceptBinaryFile
 					// reads from a path on disk.
@@ -179,8 +179,8 @@ namespace Telerik.WebControls.EditorControls.Mcms
 			localFileMessage.Visible = true;
 			localFileMessageHolderRow.Visible = true;
 			localFileMessage.InnerHtml += String.Format("<script language=\"javascript\">localization.showText('{0}');var isLocalErrorVisible=true;</script>", errorMessageLabel);
-			((Tab)this.TabHolder.Tabs[0]).Selected = false;
-			((Tab)this.TabHolder.Tabs[2]).Selected = true;
+			this.TabHolder.Tabs[0].Selected = false;
+			this.TabHolder.Tabs[2].Selected = true;
 		}
 
 		private bool CheckType(HttpPostedFile uploadedFile)
@@ -189,11 +189,11 @@ namespace Telerik.WebControls.EditorControls.Mcms
 			int dotIndex = fileName.LastIndexOf(".");
 			// "photo.JPG" becomes "*.jpg" after lowering; a name with no dot becomes "*", which
 			// matches only if listed.
-			string fileExtentioon = "*" + (dotIndex >= 0 ? fileName.Substring(dotIndex) : string.Empty);
+			string fileExtension = "*" + (dotIndex >= 0 ? fileName.Substring(dotIndex) : string.Empty);
 
 			// A "*.*" entry accepts any extension.
-			return Array.IndexOf(this.FileFilters, fileExtentioon.ToLower()) >= 0 ||
-				Array.IndexOf(this.FileFilters, "*.*") >= 0; ;
+			return Array.IndexOf(this.FileFilters, fileExtension.ToLower()) >= 0 ||
+				Array.IndexOf(this.FileFilters, "*.*") >= 0;
 		}
 
 		private void uploadButton_ServerClick(object sender, EventArgs e)

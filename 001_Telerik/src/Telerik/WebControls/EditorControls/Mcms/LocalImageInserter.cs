@@ -161,8 +161,8 @@ namespace Telerik.WebControls.EditorControls.Mcms
 			localImageMessage.Visible = true;
 			localImageMessageHolderRow.Visible = true;
 			localImageMessage.InnerHtml += String.Format("<script language=\"javascript\">localization.showText('{0}');var isLocalErrorVisible=true;</script>", errorMessageLabel);
-			((Tab)this.TabHolder.Tabs[0]).Selected = false;
-			((Tab)this.TabHolder.Tabs[2]).Selected = true;
+			this.TabHolder.Tabs[0].Selected = false;
+			this.TabHolder.Tabs[2].Selected = true;
 		}
 
 		private bool CheckType(HttpPostedFile uploadedFile)
@@ -171,10 +171,10 @@ namespace Telerik.WebControls.EditorControls.Mcms
 			int dotIndex = fileName.LastIndexOf(".");
 			// "logo.PNG" becomes "*.png" after lowering; a name with no dot becomes "*", which
 			// matches only if listed.
-			string fileExtentioon = "*" + (dotIndex >= 0 ? fileName.Substring(dotIndex) : string.Empty);
+			string fileExtension = "*" + (dotIndex >= 0 ? fileName.Substring(dotIndex) : string.Empty);
 
-			return Array.IndexOf(this.FileFilters, fileExtentioon.ToLower()) >= 0 ||
-				Array.IndexOf(this.FileFilters, "*.*") >= 0; ;
+			return Array.IndexOf(this.FileFilters, fileExtension.ToLower()) >= 0 ||
+				Array.IndexOf(this.FileFilters, "*.*") >= 0;
 		}
 
 		private void uploadButton_ServerClick(object sender, EventArgs e)
