@@ -26,12 +26,10 @@ namespace Telerik.RadEditorPlaceHolderConvert
 		/// </summary>
 		public override object ConvertFrom(ITypeDescriptorContext context,System.Globalization.CultureInfo culture,object sourceObj)
 		{
-			string valueString = null;
 			if(sourceObj is String)	
 			{
-				valueString = sourceObj.ToString();
 				// Items are not trimmed: "a, b" gives "a" and " b".
-				return valueString.Split(',');
+				return sourceObj.ToString().Split(',');
 			}
 			else
 				return base.ConvertFrom(context,culture,sourceObj);
@@ -53,9 +51,8 @@ namespace Telerik.RadEditorPlaceHolderConvert
 		{
 			if(destinationObj is String[])
 			{
-				string valueString = null;	
 				// Joined with a bare comma, the inverse of ConvertFrom: {"a","b"} becomes "a,b".
-				valueString = string.Join(",",((string[])destinationObj));
+				string valueString = string.Join(",",((string[])destinationObj));
 
 				if(destinationType == typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor))
 				{
