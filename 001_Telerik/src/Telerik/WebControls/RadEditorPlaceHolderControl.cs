@@ -1890,14 +1890,14 @@ namespace Telerik.WebControls
 				string editorScriptsPath =
 					string.Format("{0}Editor/Scripts/{1}/", radControlsDir,
 						Telerik.RadEditorUtils.RadControl.Version.MajorMinorBuildAsUrl);
-				string str = "<script type=\"text/javascript\" src=\"{0}{1}\"></script>";
+				string scriptIncludeTemplate = "<script type=\"text/javascript\" src=\"{0}{1}\"></script>";
 				// The check looks for the name "RadEditorMCMSScriptOverride", but the script is
 				// registered as "...Override3". The names differ, so the check does not find the
 				// block this code registers.
 				if (!this.IsEditorScriptBlockRegistered("RadEditorMCMSScriptOverride"))
 				{
 					RegisterEditorStartupScript("RadEditorMCMSScriptOverride3", // needed to override the EditorScriptName
-						string.Format(str, editorScriptsPath, "radEditorMCMS.js"));
+						string.Format(scriptIncludeTemplate, editorScriptsPath, "radEditorMCMS.js"));
 				}
 
 			}
